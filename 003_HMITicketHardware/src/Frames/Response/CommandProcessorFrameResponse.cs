@@ -1,0 +1,23 @@
+using System.Globalization;
+
+namespace HMITicket.Hardware.Frames.Response
+{
+    /// <summary>
+    /// Response to a CommandProcessor frame; field 3 carries the result code.
+    /// </summary>
+    public class CommandProcessorFrameResponse : SerialFrame
+    {
+        public ResponseType Response { get; set; }
+
+
+        public CommandProcessorFrameResponse(string[] splitted) : base(splitted)
+        {
+            // Shorter frames leave Response at its default, OperationSucceed.
+            if (splitted != null && splitted.Length >= 4)
+            {
+                Response = (ResponseType)int.Parse(splitted[3], NumberStyles.Integer, CultureInfo.InvariantCulture.NumberFormat);
+            }
+
+        }
+    }
+}
