@@ -7,8 +7,8 @@ namespace HMITicket.Hardware
     {
         WIEGAND_A,
         WIEGAND_B,
-        RS232_A,
-        RS232_B
+        RS232A,
+        RS232B
     }
 
     public enum LockType
@@ -39,7 +39,16 @@ namespace HMITicket.Hardware
     /// </summary>
     public enum DINOrigin
     {
-        DIN1,
-        DIN2
+        DIN0,
+        DIN1
+    }
+
+    /// <summary>
+    /// Level of a digital input as the board sends it: 0 or 1.
+    /// </summary>
+    public enum PinState
+    {
+        LOW,
+        HIGH
     }
 }

@@ -1,4 +1,5 @@
 using AccessConfig.Data;
+using HMITicket.Hardware;
 using System.Diagnostics;
 using System.Net;
 using System.Text;

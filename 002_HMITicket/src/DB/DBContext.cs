@@ -3,6 +3,7 @@ using Microsoft.EntityFrameworkCore;
 using System.Security.Cryptography;
 using System.Text.Json;
 using HMITicket.DB.Model;
+using Barrier = HMITicket.DB.Model.Barrier;
 using System.Threading.Tasks;
 using System.Linq;
 using Microsoft.EntityFrameworkCore.ChangeTracking;

@@ -133,7 +133,7 @@ namespace Locker.Hardware
                     DINReceivedEventArgs args = new()
                     {
                         ID = fame1.ID,
-                        Status = fame1.Status
+                        Status = (PinState)fame1.Status
                     };
                     DINReceived(this, args);
                     break;
@@ -216,7 +216,7 @@ namespace Locker.Hardware
     public class DINReceivedEventArgs : EventArgs
     {
         public DINOrigin ID { get; set; }
-        public int Status { get; set; }
+        public PinState Status { get; set; }
     }
 
     public class DoorReceivedEventArgs : EventArgs

@@ -1,0 +1,7 @@
+namespace HMITicket.DB.Model;
+
+public class Barrier
+{
+    public int Id { get; set; }
+    public int DeviceId { get; set; }
+}

@@ -1,0 +1,6 @@
+namespace HMITicket.DB.Model;
+
+public class Device
+{
+    public int Id { get; set; }
+}

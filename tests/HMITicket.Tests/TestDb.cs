@@ -1,0 +1,24 @@
+using AccessConfig.Data;
+using HMITicket.Business;
+using Microsoft.EntityFrameworkCore;
+
+// The program keeps its settings, hub connection and database in statics and one file.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace HMITicket.Tests;
+
+public static class TestDb
+{
+    /// <summary>
+    /// A new database file as Startup migrates it, and settings back at their defaults.
+    /// </summary>
+    public static void Reset()
+    {
+        using (DB2 db = new())
+        {
+            db.Database.EnsureDeleted();
+            db.Database.Migrate();
+        }
+        ConfigManager.Instance = (ConfigManager)Activator.CreateInstance(typeof(ConfigManager), true)!;
+    }
+}
