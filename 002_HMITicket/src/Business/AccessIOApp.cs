@@ -1,3 +1,4 @@
+using HMITicket.DB;
 using HMITicket.Hardware;
 using Locker.Hardware;
 using AccessConfig.Data;
@@ -33,9 +34,26 @@ public class AccessIOApp
         inner.Start();
     }
 
+    /// <summary>
+    /// The service's loop: hub sync and database clean-up, then a pause.
+    /// </summary>
     private void StateRun()
     {
-
+        while (true)
+        {
+            try
+            {
+                CommManager.SendPing().Wait();
+                CommManager.SendGrantedListRequest().Wait();
+                CommManager.SendAccessLog().Wait();
+                DBContext.DatabaseCleanupAsync().Wait();
+            }
+            catch (Exception e)
+            {
+                _logger.LogError(e, "Sync failed");
+            }
+            Thread.Sleep(60000);
+        }
     }
 
     public void Startup()
