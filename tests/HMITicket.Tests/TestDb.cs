@@ -10,6 +10,16 @@ namespace HMITicket.Tests;
 public static class TestDb
 {
     /// <summary>
+    /// CommandProcessor.SendFrame blocks a pool thread while the reply it waits for is handed in on
+    /// another; a cold test host has too few threads for that inside its 500 ms.
+    /// </summary>
+    [System.Runtime.CompilerServices.ModuleInitializer]
+    public static void WarmThreadPool()
+    {
+        ThreadPool.SetMinThreads(16, 16);
+    }
+
+    /// <summary>
     /// A new database file as Startup migrates it, and settings back at their defaults.
     /// </summary>
     public static void Reset()
