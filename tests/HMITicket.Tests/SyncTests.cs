@@ -77,6 +77,7 @@ public class SyncTests
         try
         {
             await CommManager.SendAccessLog();
+            Assert.Contains("\"When\"", Terminal.TakeCall(_terminal.Hub, "AccessLog"));
             Assert.Equal(default, new DB2().Status.Single().LastAccessLogSent);
         }
         finally
@@ -84,9 +85,10 @@ public class SyncTests
             _terminal.Hub.AccessLogOk = true;
         }
 
+        // The refused event goes out again.
         await CommManager.SendAccessLog();
+        Assert.Contains("\"When\"", Terminal.TakeCall(_terminal.Hub, "AccessLog"));
         Assert.True(new DB2().Status.Single().LastAccessLogSent > DateTime.Now.AddMinutes(-1));
-        Assert.Equal(2, Enumerable.Range(0, 2).Count(_ => Terminal.TakeCall(_terminal.Hub, "AccessLog").Contains("\"When\"")));
     }
 
     [Fact]
