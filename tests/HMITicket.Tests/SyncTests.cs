@@ -65,7 +65,8 @@ public class SyncTests
 
         using DB2 check = new();
         Assert.Equal(new[] { 1, 2 }, check.GrantedList.OrderBy(g => g.Id).Select(g => g.Id));
-        Assert.All(check.GrantedList, g => Assert.True(g.End > DateTime.Now));
+        // The known pass takes the hub's values, its local count included.
+        Assert.All(check.GrantedList, g => Assert.True(g.End > DateTime.Now && g.InCount == 0 && g.OutCount == 0));
         Assert.True(check.Status.Single().LastWhitelistRequest > DateTime.Now.AddMinutes(-1));
     }
 
