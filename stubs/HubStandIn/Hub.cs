@@ -19,7 +19,7 @@ public class Hub : IDisposable
     private int _messageId;
 
     /// <summary>What PanelCount answers.</summary>
-    public int PanelCount { get; set; }
+    public int PanelCount { get; }
 
     /// <summary>Whether AccessLog answers Ok; a test may set it false.</summary>
     public bool AccessLogOk { get; set; } = true;
