@@ -257,14 +257,14 @@ public class CommManager
         using var _context = new AccessConfig.Data.DB2();
 
         // The time is taken before the events are read and the hub is called, so events written
-        // while the sync is running have an Upd at or after it and go out in the next batch.
+        // while the sync is running have an Upd at or after it and go out in the next batch only.
         var requestTime = DateTime.Now;
 
         var lastRecordTime = _context.Status.FirstOrDefault()?.LastAccessLogSent;
-        // Events are picked by their Upd timestamp from the last successful send onward;
-        // LastAccessLogSent only moves forward when the hub answers Ok, so a failed sync resends
-        // the same rows next time.
-        var registers = _context.Events.Where(b => b.Upd >= _context.Status.FirstOrDefault().LastAccessLogSent).ToList();
+        // Events are picked by their Upd timestamp from the last successful send up to the request
+        // time; LastAccessLogSent only moves forward when the hub answers Ok, so a failed sync
+        // resends the same rows next time.
+        var registers = _context.Events.Where(b => b.Upd >= _context.Status.FirstOrDefault().LastAccessLogSent && b.Upd < requestTime).ToList();
 
         var result = await _accessHub.Invoke<Result>("AccessLog", registers );
 

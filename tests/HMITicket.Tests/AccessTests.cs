@@ -36,19 +36,19 @@ public class AccessTests
         Assert.Equal("", Terminal.TakeCall(_terminal.Hub, "AccessIORequest", 0));
     }
 
-    [Fact]
-    public void TokensAreFormattedPerReaderBeforeTheHub()
+    [Theory]
+    [InlineData(3, "01020304", "[0,\"04030201\",1]")]
+    [InlineData(0, "AABBCCDDEEFF0000", "[0,\"CCDDEEFF\",0]")]
+    [InlineData(2, "ABCDEFGHIJKLMNOPQRSTUVWX", "[1,\"ABCDEFGHIJKLMNOPQRSTUVWX\",0]")]
+    // Only the trailing zeros go; an odd-length token and a short Wiegand token still reach
+    // the hub.
+    [InlineData(2, "12000034560000", "[0,\"1200003456\",0]")]
+    [InlineData(2, "01A2F", "[0,\"01A2F\",0]")]
+    [InlineData(0, "1234560000", "[0,\"123456\",0]")]
+    public void TokensAreFormattedPerReaderBeforeTheHub(int origin, string card, string sent)
     {
-        _terminal.Board.Card(3, "01020304");
-        Assert.Equal("AccessIORequest [0,\"04030201\",1]", Terminal.TakeCall(_terminal.Hub, "AccessIORequest"));
-        _terminal.TakeRelays(7);
-
-        _terminal.Board.Card(0, "AABBCCDDEEFF0000");
-        Assert.Equal("AccessIORequest [0,\"CCDDEEFF\",0]", Terminal.TakeCall(_terminal.Hub, "AccessIORequest"));
-        _terminal.TakeRelays(7);
-
-        _terminal.Board.Card(2, "ABCDEFGHIJKLMNOPQRSTUVWX");
-        Assert.Equal("AccessIORequest [1,\"ABCDEFGHIJKLMNOPQRSTUVWX\",0]", Terminal.TakeCall(_terminal.Hub, "AccessIORequest"));
+        _terminal.Board.Card(origin, card);
+        Assert.Equal("AccessIORequest " + sent, Terminal.TakeCall(_terminal.Hub, "AccessIORequest"));
         _terminal.TakeRelays(7);
     }
 

@@ -63,7 +63,7 @@ public class AccessIOApp
         {
             Directory.CreateDirectory(@"./files");
         }
-        DB2 db = new();
+        using DB2 db = new();
         db.Database.Migrate();
         ConfigManager.EnsureDefaults();
         ConfigManager.Load();

@@ -215,7 +215,7 @@ public class ConfigManager
             string cmd = $"mio-ethernet {Instance.IPAddress}/{ConvertMask(Instance.IPMask)} {Instance.IPGateway} {Instance.IPDNS}";
             Console.WriteLine("Setting command: " + cmd);
 
-            Process cmdProcess = new Process();
+            using Process cmdProcess = new Process();
             cmdProcess.StartInfo.FileName = "mio-nmcli";
             cmdProcess.StartInfo.Arguments = cmd;
             cmdProcess.StartInfo.UseShellExecute = true;
@@ -373,7 +373,7 @@ public class ConfigManager
     {
         if (token.EndsWith("0000"))
         {
-            token = token.Replace("0000", "");
+            token = token.Substring(0, token.Length - 4);
         }
 
         switch (origin)
@@ -401,7 +401,7 @@ public class ConfigManager
                  .Where(x => x % 2 == 0)
                  .Select(x => Convert.ToByte(token.Substring(x, 2), 16))
                  .ToArray();
-            int arrl = n_char == 0 ? result.Length : n_char;
+            int arrl = n_char == 0 ? result.Length : Math.Min(n_char, result.Length);
             if (invert)
                 Array.Reverse(result);
             var dif = new byte[arrl];
@@ -418,7 +418,7 @@ public class ConfigManager
         }
         catch (Exception)
         {
-            throw;
+            return token;
         }
     }
 }
