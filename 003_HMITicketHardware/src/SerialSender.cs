@@ -29,7 +29,7 @@ namespace HMITicket.Hardware
 
             this._port = port;
             this.frames = new List<SerialRequest>();
-            this.sendThread = new Thread(Process);
+            this.sendThread = new Thread(Process) { IsBackground = true };
         }
         public void Send(SerialFrame frame, int priority = 10)
         {
@@ -92,10 +92,13 @@ namespace HMITicket.Hardware
             _logger.LogInformation("SerialSender started!");
             this.enabled = true;
 
-            // A Thread cannot be started twice, so Start after the loop has ended throws
-            // ThreadStateException.
+            // A Thread cannot be started twice, so a loop that has ended gets a new thread.
             if (sendThread.IsAlive == false)
+            {
+                if (sendThread.ThreadState.HasFlag(ThreadState.Stopped))
+                    sendThread = new Thread(Process) { IsBackground = true };
                 sendThread.Start();
+            }
         }
 
         private void Process()
@@ -110,12 +113,19 @@ namespace HMITicket.Hardware
                         if (frames.Count > 0)
                         {
                             var frame = frames[0].Message;
-                            frames.RemoveAt(0);
 
                             // Writing inside the lock blocks callers of Send for as long as the
-                            // write takes.
-                            _port.Write(frame);
-                            _logger.LogInformation("Sent: " + frame);
+                            // write takes. A failed write keeps the message for the next round.
+                            try
+                            {
+                                _port.Write(frame);
+                                frames.RemoveAt(0);
+                                _logger.LogInformation("Sent: " + frame);
+                            }
+                            catch (Exception e)
+                            {
+                                _logger.LogError("Send failed: " + e.Message);
+                            }
                         }
                     }
                 }

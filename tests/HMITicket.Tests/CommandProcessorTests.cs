@@ -34,7 +34,40 @@ public class CommandProcessorTests
         Assert.Equal(request.SequenceNumber, reply.SequenceNumber);
 
         // No fields: the board gets no frame and does not answer.
-        Assert.Null(await _processor.SendFrame(new SerialFrame()));
+        SerialFrame unanswered = new();
+        Assert.Null(await _processor.SendFrame(unanswered));
+
+        // Its reply comes late, twice; the next request still gets its own.
+        _board.Send($"$0,0,{unanswered.SequenceNumber},0#");
+        _board.Send($"$0,0,{unanswered.SequenceNumber},0#");
+        Thread.Sleep(300);
+        Assert.IsType<RelaysFrameResponse>(await _processor.SendFrame(new RelaysFrame(2, 0, 0)));
+    }
+
+    [Fact]
+    public async Task SendingGoesOnAfterAStopAndAStart()
+    {
+        _processor.StopReader();
+        Thread.Sleep(100);
+        _processor.StartReader();
+
+        Assert.IsType<RelaysFrameResponse>(await _processor.SendFrame(new RelaysFrame(2, 1, 5)));
+    }
+
+    [Fact]
+    public async Task TwoPortsEachGetTheirOwnReplies()
+    {
+        Board other = new();
+        SerialPort port = new(other.Path);
+        port.Open();
+        CommandProcessor second = new(port);
+        second.StartReader();
+
+        for (int i = 0; i < 5; i++)
+        {
+            SerialFrame?[] replies = await Task.WhenAll(_processor.SendFrame(new RelaysFrame(2, 1, 5)), second.SendFrame(new RelaysFrame(2, 1, 5)));
+            Assert.All(replies, reply => Assert.IsType<RelaysFrameResponse>(reply));
+        }
     }
 
     [Fact]

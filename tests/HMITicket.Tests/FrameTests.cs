@@ -36,6 +36,18 @@ public class FrameTests
     }
 
     [Fact]
+    public void GetReplyTakesAVersionThatIsNoNumber()
+    {
+        GetFrameResponse version = Assert.IsType<GetFrameResponse>(SerialFrame.GetExtendedFrame("0,2,4,0,1.2.3".Split(',')));
+        Assert.Equal("1.2.3", version.Version);
+
+        GetFrameResponse lockers = Assert.IsType<GetFrameResponse>(SerialFrame.GetExtendedFrame("0,2,5,0,8,v2,7".Split(',')));
+        Assert.Equal("v2", lockers.Version);
+        Assert.Equal(8, lockers.Registry);
+        Assert.Equal(new[] { 7 }, lockers.Lockers);
+    }
+
+    [Fact]
     public void AsyncCardEventDecodesItsHexText()
     {
         SerialFrame frame = SerialFrame.GetExtendedFrame("0,100,7,15,2,3031413246".Split(','));

@@ -29,26 +29,27 @@ namespace HMITicket.Hardware.Frames
             if ((splitted is not null) && (splitted.Length >= 5))
             {
                 Version = splitted[4];
-                // Field 4 feeds both Version and Registry, so a non-numeric version throws here.
-                Registry = int.Parse(splitted[4], NumberStyles.Integer, NumberFormatInfo.InvariantInfo);
+                // Field 4 feeds both Version and Registry; a non-numeric version leaves Registry
+                // at 0.
+                if (int.TryParse(splitted[4], NumberStyles.Integer, NumberFormatInfo.InvariantInfo, out int registry))
+                    Registry = registry;
             }
             if ((splitted is not null) && (splitted.Length >= 6))
             {
                 int lockerState;
-                // The TryParse here does not guard against throwing, because field 5 is parsed
-                // with int.Parse again just below.
                 if (int.TryParse(splitted[5], NumberStyles.Integer, NumberFormatInfo.InvariantInfo, out lockerState))
                     LockerState = lockerState;
 
                 // Overwrites the Version taken from field 4 whenever field 5 exists.
                 Version = splitted[5];
-                LockerNumber = int.Parse(splitted[5], NumberStyles.Integer, NumberFormatInfo.InvariantInfo);
+                if (int.TryParse(splitted[5], NumberStyles.Integer, NumberFormatInfo.InvariantInfo, out int lockerNumber))
+                    LockerNumber = lockerNumber;
 
-                // Lockers lists field 5 and every later field; each must be numeric or the
-                // constructor throws.
+                // Lockers lists the numeric fields from field 5 on.
                 for (int i = 5; i < splitted?.Length; i++)
                 {
-                    Lockers.Add(int.Parse(splitted[i], NumberStyles.Integer, NumberFormatInfo.InvariantInfo));
+                    if (int.TryParse(splitted[i], NumberStyles.Integer, NumberFormatInfo.InvariantInfo, out int locker))
+                        Lockers.Add(locker);
                 }
 
             }

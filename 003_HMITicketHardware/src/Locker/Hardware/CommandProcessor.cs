@@ -31,10 +31,10 @@ namespace Locker.Hardware
         private SerialPort port;
         private SerialFrame waitingFrame;
         /// <summary>
-        /// Starts at zero with a maximum of one, so each matched reply wakes exactly one waiting
-        /// send. It is static, so every instance shares the one created last.
+        /// Starts at zero, so each matched reply wakes exactly one waiting send. Each instance has
+        /// its own.
         /// </summary>
-        private static Semaphore _pool;
+        private Semaphore _pool;
         private readonly ILogger<CommandProcessor> _logger;
 
         /// <summary>
@@ -50,7 +50,7 @@ namespace Locker.Hardware
             _sender = new SerialSender(port);
             this.port = port;
 
-            _pool = new Semaphore(0, 1);
+            _pool = new Semaphore(0, int.MaxValue);
         }
 
         internal void StopReader()
@@ -169,7 +169,8 @@ namespace Locker.Hardware
 
         /// <summary>
         /// Sends a frame and waits up to 500 ms for its reply. It returns null on a timeout, or
-        /// when the queued head belongs to another request, and in that case the head stays queued.
+        /// when the queued head belongs to another request. Replies that came too late for an
+        /// earlier request are dropped before sending.
         /// </summary>
         public async Task<SerialFrame> SendFrame(SerialFrame frame)
         {
@@ -177,6 +178,8 @@ namespace Locker.Hardware
                 // This must be set before sending, or a fast reply could arrive before it can be
                 // matched.
                 waitingFrame = frame;
+                queue.Clear();
+                while (_pool.WaitOne(0)) { }
                 _sender.Send(frame, 10);
                 _pool.WaitOne(500);
 

@@ -13,13 +13,13 @@ namespace HMITicket.Hardware.Frames.Request.Modbus
         public LockerTypeOfFrame TOF { get; set; }
 
         /// <summary>
-        /// Returns null when the hex has fewer than five bytes or the CRC fails.
+        /// Returns null when the hex has fewer than six bytes or the CRC fails.
         /// </summary>
         public static ResponseFrame ConvertFrame(string frame)
         {
             Console.WriteLine("Converting frame " + frame?.Trim());
             byte[] receivedFrame = SmartLockerProtocolFrame.StringToByteArray(frame);
-            if(receivedFrame.Length < 5)
+            if(receivedFrame.Length < 6)
             {
                 Console.WriteLine(string.Format("Frame only has {0} elements", receivedFrame.Length));
                 return null;
@@ -35,8 +35,6 @@ namespace HMITicket.Hardware.Frames.Request.Modbus
             {
                 return null;
             }
-            // Byte 5 is read here, so a five-byte frame that passes the CRC check throws instead
-            // of returning null.
             switch ((LockerTypeOfFrame)receivedFrame[5])
             {
                 case LockerTypeOfFrame.GetHardwareVersion:
@@ -44,7 +42,7 @@ namespace HMITicket.Hardware.Frames.Request.Modbus
                 case LockerTypeOfFrame.GetFirmwareVersion:
                     return new GetFirmwareResponse(receivedFrame);
                 case LockerTypeOfFrame.ReadDoor:
-                    return new ReadDoorResponse(receivedFrame);
+                    return receivedFrame.Length < 7 ? null : new ReadDoorResponse(receivedFrame);
                 case LockerTypeOfFrame.WriteLock:
                     return new WriteLockResponse(receivedFrame);
                 default:
