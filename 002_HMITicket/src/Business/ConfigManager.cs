@@ -248,7 +248,7 @@ public class ConfigManager
     public static void Load()
     {
         //Load ConfigManager properties from db
-        DB2 db = new();
+        using DB2 db = new();
 
         System.Reflection.PropertyInfo[] props = Instance.GetType().GetProperties();
 
@@ -268,7 +268,7 @@ public class ConfigManager
     public static void Save()
     {
         //Get ConfigManager properties and store on db
-        DB2 db = new();
+        using DB2 db = new();
 
         System.Reflection.PropertyInfo[] props = typeof(ConfigManager).GetProperties();
 
@@ -283,7 +283,7 @@ public class ConfigManager
     public static void EnsureDefaults()
     {
         //Get ConfigManager properties and store on db
-        DB2 db = new();
+        using DB2 db = new();
 
         System.Reflection.PropertyInfo[] props = typeof(ConfigManager).GetProperties();
 
