@@ -43,7 +43,7 @@ public class CommManager
         }
 
         _logger.LogInformation("Identificador: " + _info.SerialCode);  
-        var hubURL = (ConfigManager.Instance.Server);
+        var hubURL = ConfigManager.Instance.Server;
 
         if (string.IsNullOrEmpty(hubURL))
         {
@@ -260,7 +260,6 @@ public class CommManager
         // while the sync is running have an Upd at or after it and go out in the next batch only.
         var requestTime = DateTime.Now;
 
-        var lastRecordTime = _context.Status.FirstOrDefault()?.LastAccessLogSent;
         // Events are picked by their Upd timestamp from the last successful send up to the request
         // time; LastAccessLogSent only moves forward when the hub answers Ok, so a failed sync
         // resends the same rows next time.
@@ -331,7 +330,7 @@ public class CommManager
             _logger.LogError("Exception: " + e.Message);
             if (e.InnerException != null)
             {
-                _logger.LogError("Inner Exception: " + e.InnerException?.ToString());
+                _logger.LogError("Inner Exception: " + e.InnerException.ToString());
             }
         }       
     }

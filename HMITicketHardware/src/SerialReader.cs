@@ -93,7 +93,7 @@ namespace HMITicket.Hardware
                     // reported.
                     if (data == '\r' || data == '\n')
                     {
-                        if ((_extraFrame.Length > 0))
+                        if (_extraFrame.Length > 0)
                         {
                             Locker.Utils.Debug.Extra(GetType().Name, _extraFrame.ToString());
                             this._extraFrame.Clear();

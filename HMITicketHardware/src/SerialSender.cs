@@ -106,7 +106,7 @@ namespace HMITicket.Hardware
             while (enabled)
             {
                 // While the port is closed nothing is sent and messages accumulate.
-                if ((_port is not null && _port.IsOpen))
+                if (_port is not null && _port.IsOpen)
                 {
                     lock (frames)
                     {

@@ -105,8 +105,6 @@ namespace HMITicket.Business
 
         public static void CreateHash(string input, out byte[] passHash, out byte[] iv)
         {
-            var rngCsp = new RNGCryptoServiceProvider();
-
             byte[] salt = new byte[SALT_SIZE];
             byte[] tmpHash = KeyDerivation.Pbkdf2(
                 password: input,

@@ -241,7 +241,6 @@ public class ConfigManager
         }
 
         IPAddress address = new(b);
-        var bits = Convert.ToString(address.Address, 2);
         return Convert.ToString(address.Address, 2).Count(o => o == '1');
     }
 

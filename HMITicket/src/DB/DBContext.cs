@@ -6,7 +6,6 @@ using HMITicket.DB.Model;
 using Barrier = HMITicket.DB.Model.Barrier;
 using System.Threading.Tasks;
 using System.Linq;
-using Microsoft.EntityFrameworkCore.ChangeTracking;
 using System.Collections.Generic;
 
 namespace HMITicket.DB
@@ -66,7 +65,7 @@ namespace HMITicket.DB
             {
                 using (DBContext _context = new())
                 {
-                    EntityEntry<Event> entry = _context.Events.Add(e);
+                    _context.Events.Add(e);
 
                     await _context.SaveChangesAsync();
                     // The event is saved before sending, so a failed send still leaves it stored,

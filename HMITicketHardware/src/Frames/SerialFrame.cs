@@ -159,7 +159,7 @@ namespace HMITicket.Hardware.Frames
                 frame[3] = "0";
                 // Type 15 frames carry hex-encoded text from field 5 onward; field 4 is copied as
                 // is.
-                if (frame[1].Trim().Equals("15".Trim()))
+                if (frame[1].Trim().Equals(((int)FrameType.RS232).ToString()))
                 {
                     frame[4] = args[4];
                     for (int i = 5; i < args.Length; i++)

@@ -44,7 +44,7 @@ namespace Locker.Hardware
         public CommandProcessor(SerialPort port)
         {
             using ILoggerFactory loggerFactory = LoggerFactory.Create(builder => builder.AddConsole());
-            _logger = (ILogger<CommandProcessor>)loggerFactory.CreateLogger<CommandProcessor>();
+            _logger = loggerFactory.CreateLogger<CommandProcessor>();
 
             _reader = new SerialReader(port);
             _sender = new SerialSender(port);
@@ -174,7 +174,7 @@ namespace Locker.Hardware
         /// </summary>
         public async Task<SerialFrame> SendFrame(SerialFrame frame)
         {
-            SerialFrame response = await Task.Run(() => {
+            return await Task.Run(() => {
                 // This must be set before sending, or a fast reply could arrive before it can be
                 // matched.
                 waitingFrame = frame;
@@ -201,9 +201,7 @@ namespace Locker.Hardware
                     
                     return null;
                 }
-            }).ConfigureAwait(true);
-
-            return response;
+            });
         }
 
         /// <summary>
