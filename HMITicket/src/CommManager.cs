@@ -58,7 +58,7 @@ public class CommManager
         
         // Handlers are registered on the proxy before Start, so OpenDoor calls are received from
         // the first connection on.
-        RegistActions();
+        RegisterActions();
 
         // Hooked up before the first Start, so a drop at any point, including the first attempt,
         // triggers the delayed retry.
@@ -335,7 +335,7 @@ public class CommManager
         }       
     }
 
-    private static void RegistActions()
+    private static void RegisterActions()
     {
         // Logs the barrier and confirms the command to the hub straight away with Ok = true.
         _accessHub.On<BarrierType>("OpenDoor", async barrier =>

@@ -50,11 +50,11 @@ namespace HMITicket.Hardware
         /// </summary>
         void ReceivedData(object sender, SerialDataReceivedEventArgs e)
         {
-            var q = ((SerialPort)sender).ReadExisting();
+            var text = ((SerialPort)sender).ReadExisting();
 
-            for (int i = 0; i < q.Length; i++)
+            for (int i = 0; i < text.Length; i++)
             {
-                char data = q[i];
+                char data = text[i];
 
                 // Inside a frame a second '$' is kept as data, not treated as a new start.
                 if (this._receivedInitiator)

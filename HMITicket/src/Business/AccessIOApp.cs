@@ -120,16 +120,16 @@ public class AccessIOApp
                             if (accessAuthorized)
                             {
                                 //Disable Relays
-                                OutActivation act3 = ConfigManager.GetActivations(ReaderActivation.DIN_A);
-                                await DisableActivationsAsync(act3);
+                                OutActivation act = ConfigManager.GetActivations(ReaderActivation.DIN_A);
+                                await DisableActivationsAsync(act);
                             }
                             else
                             {
                                 //Operate on Initial Mode
                                 //Disable Relays
                                 await DisableActivationsAsync(OutActivation.ALL);
-                                OutActivation act2 = ConfigManager.GetActivations(ReaderActivation.DIN_A);
-                                await OperateOnActivationsAsync(act2, OutMode.DENIED);
+                                OutActivation act = ConfigManager.GetActivations(ReaderActivation.DIN_A);
+                                await OperateOnActivationsAsync(act, OutMode.DENIED);
                             }
 
                         }
@@ -167,16 +167,16 @@ public class AccessIOApp
                             if (accessAuthorized)
                             {
                                 //Disable Relays
-                                OutActivation act3 = ConfigManager.GetActivations(ReaderActivation.DIN_B);
-                                await DisableActivationsAsync(act3);
+                                OutActivation act = ConfigManager.GetActivations(ReaderActivation.DIN_B);
+                                await DisableActivationsAsync(act);
                             }
                             else
                             {
                                 //Operate on Initial Mode
                                 //Disable Relays
                                 await DisableActivationsAsync(OutActivation.ALL);
-                                OutActivation act2 = ConfigManager.GetActivations(ReaderActivation.DIN_B);
-                                await OperateOnActivationsAsync(act2, OutMode.DENIED);
+                                OutActivation act = ConfigManager.GetActivations(ReaderActivation.DIN_B);
+                                await OperateOnActivationsAsync(act, OutMode.DENIED);
                             }
                         }
                     }

@@ -231,9 +231,9 @@ public class ConfigManager
         }
     }
 
-    private static object ConvertMask(string iPMask)
+    private static int ConvertMask(string ipMask)
     {
-        string[] arr = iPMask.Split(".");
+        string[] arr = ipMask.Split(".");
         byte[] b = new byte[4];
         for (int i = 0; i < arr.Length; i++)
         {
@@ -390,7 +390,7 @@ public class ConfigManager
         }
     }
 
-    private static string SafeLeft(string token, int n_char, bool invert)
+    private static string SafeLeft(string token, int byteCount, bool invert)
     {
         if (token.Length > 14)
             return token;
@@ -400,16 +400,16 @@ public class ConfigManager
                  .Where(x => x % 2 == 0)
                  .Select(x => Convert.ToByte(token.Substring(x, 2), 16))
                  .ToArray();
-            int arrl = n_char == 0 ? result.Length : Math.Min(n_char, result.Length);
+            int count = byteCount == 0 ? result.Length : Math.Min(byteCount, result.Length);
             if (invert)
                 Array.Reverse(result);
-            var dif = new byte[arrl];
-            if (n_char == 0)
-                Array.Copy(result, dif, result.Length);
+            var selected = new byte[count];
+            if (byteCount == 0)
+                Array.Copy(result, selected, result.Length);
             else
-                Array.Copy(result, result.Length - arrl, dif, 0, arrl);
-            StringBuilder builder = new(dif.Length * 2);
-            foreach (byte b in dif)
+                Array.Copy(result, result.Length - count, selected, 0, count);
+            StringBuilder builder = new(selected.Length * 2);
+            foreach (byte b in selected)
             {
                 builder.AppendFormat("{0:X2}", b);
             }

@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using System.Collections.Generic;
 using HMITicket.Hardware;
 using HMITicket.Hardware.Frames;
+using HMITicket.Hardware.Frames.Request.Modbus;
 using Microsoft.Extensions.Logging;
 
 namespace Locker.Hardware
@@ -128,27 +129,27 @@ namespace Locker.Hardware
 
                 case SerialFrame.FrameType.DIN:
                     _logger.LogInformation("Process DIN");
-                    DINFrameResponse fame1 = frame as DINFrameResponse;
-                    _logger.LogInformation($"[{fame1.ID}] Process DIN: {fame1.Status}");
+                    DINFrameResponse frameDIN = frame as DINFrameResponse;
+                    _logger.LogInformation($"[{frameDIN.ID}] Process DIN: {frameDIN.Status}");
                     DINReceivedEventArgs args = new()
                     {
-                        ID = fame1.ID,
-                        Status = (PinState)fame1.Status
+                        ID = frameDIN.ID,
+                        Status = (PinState)frameDIN.Status
                     };
                     DINReceived(this, args);
                     break;
 
                 case SerialFrame.FrameType.SmartLockerProtocol:
                     _logger.LogInformation("Process SmartLocker");
-                    HMITicket.Hardware.Frames.SmartLockerProtocolFrameResponse frameProtocol = frame as HMITicket.Hardware.Frames.SmartLockerProtocolFrameResponse;
+                    SmartLockerProtocolFrameResponse frameProtocol = frame as SmartLockerProtocolFrameResponse;
 
                     if (frameProtocol != null)
                     {
                         
                         // Only door reads raise an event; other locker replies are ignored.
-                        if (frameProtocol.ResponseFrame.TOF == HMITicket.Hardware.Frames.Request.Modbus.LockerTypeOfFrame.ReadDoor)
+                        if (frameProtocol.ResponseFrame.TOF == LockerTypeOfFrame.ReadDoor)
                         {
-                            HMITicket.Hardware.Frames.Request.Modbus.ReadDoorResponse doorFrame = frameProtocol.ResponseFrame as HMITicket.Hardware.Frames.Request.Modbus.ReadDoorResponse;
+                            ReadDoorResponse doorFrame = frameProtocol.ResponseFrame as ReadDoorResponse;
                             if (doorFrame != null)
                             {
                                 _logger.LogInformation("Door Closed: " + doorFrame.Status.ToString());
