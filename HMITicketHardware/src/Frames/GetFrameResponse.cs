@@ -46,7 +46,7 @@ namespace HMITicket.Hardware.Frames
                     LockerNumber = lockerNumber;
 
                 // Lockers lists the numeric fields from field 5 on.
-                for (int i = 5; i < splitted?.Length; i++)
+                for (int i = 5; i < splitted.Length; i++)
                 {
                     if (int.TryParse(splitted[i], NumberStyles.Integer, NumberFormatInfo.InvariantInfo, out int locker))
                         Lockers.Add(locker);
